@@ -1,0 +1,9 @@
+namespace GoogleMobileAds.Api {
+	/// <summary>
+	/// Screen edge where a banner is placed.
+	/// </summary>
+	public enum AdPosition {
+		Top = 0,
+		Bottom = 1,
+	}
+}
