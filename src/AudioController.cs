@@ -52,7 +52,7 @@ public class AudioController : MonoBehaviour
 	/// </summary>
 	void Update () {
 		SoundState = PlayerPrefs.GetInt ("SOUND");
-		GetComponent<AudioSource>().mute = SoundState>0?true:false;
+		GetComponent<AudioSource>().mute = SoundState==0?true:false;
 	}
 	
 	

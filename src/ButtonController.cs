@@ -235,7 +235,7 @@ public class ButtonController : MonoBehaviour{
 				current_mode == Mode.OpenedLeftGroup ||
 				current_mode == Mode.OpenedRightGroup||
 				current_mode == Mode.MenuScreen||
-				current_mode == Mode.Market 
+				current_mode == Mode.MarketScreen 
 				) {
 				if(touch.phase.Equals(TouchPhase.Began)) {
 					if(hit) {
@@ -270,7 +270,7 @@ public class ButtonController : MonoBehaviour{
 			if(
 				current_mode == Mode.ElementCreated ||
 				current_mode == Mode.HelpScreen ||
-				current_mode == Mode.Market) {
+				current_mode == Mode.MarketScreen) {
 				if(touch.phase.Equals(TouchPhase.Began))
 				{
 					if(hit) {
@@ -347,7 +347,7 @@ public class ButtonController : MonoBehaviour{
 					HistoryOffset = 0f;
 				}
 			}
-			if(current_mode == Mode.Market) {
+			if(current_mode == Mode.MarketScreen) {
 				if(touch.phase.Equals(TouchPhase.Moved)) {
 					HistoryOffset = touch.deltaPosition.y;
 					if(HistoryOffset > .5) {
@@ -424,7 +424,7 @@ public class ButtonController : MonoBehaviour{
 				current_mode == Mode.OpenedLeftGroup ||
 				current_mode == Mode.OpenedRightGroup||
 				current_mode == Mode.MenuScreen||
-				current_mode == Mode.Market
+				current_mode == Mode.MarketScreen
 			) {
 				if(Input.GetMouseButtonDown(0)) {
 					begin_pos = Input.mousePosition;
@@ -452,7 +452,7 @@ public class ButtonController : MonoBehaviour{
 			if(
 				current_mode == Mode.ElementCreated ||
 				current_mode == Mode.HelpScreen ||
-				current_mode == Mode.Market
+				current_mode == Mode.MarketScreen
 				) {
 				if(Input.GetMouseButtonDown(0)) {
 					if(hit) {
@@ -520,7 +520,7 @@ public class ButtonController : MonoBehaviour{
 						}
 				}
 
-					if(current_mode == Mode.Market) {
+					if(current_mode == Mode.MarketScreen) {
 						if(Input.GetMouseButtonDown(0)) {
 							if(null != touched_button) {
 							if(touched_button.tag.Equals("BottomButton")) {
@@ -680,7 +680,7 @@ public class ButtonController : MonoBehaviour{
 		int i = 0;
 		Vector3 space;
 		foreach(Button b in GrButtons) {
-			if(b.CompareTag("GroupButton") && current_mode != Mode.OpenedAllGroups && current_mode != Mode.ElementCreated && current_mode != Mode.ElementCreating && current_mode != Mode.History && current_mode != Mode.HelpScreen && current_mode != Mode.Market) {
+			if(b.CompareTag("GroupButton") && current_mode != Mode.OpenedAllGroups && current_mode != Mode.ElementCreated && current_mode != Mode.ElementCreating && current_mode != Mode.History && current_mode != Mode.HelpScreen && current_mode != Mode.MarketScreen) {
 				// The last, partly filled line spreads its leftover buttons evenly across the
 				// width instead of leaving gaps.
 				if(i >= row_count * (col_count-1) && GrButtons.Count % row_count > 0) {
@@ -820,7 +820,7 @@ public class ButtonController : MonoBehaviour{
 		if(current_mode == Mode.ElementCreating || current_mode == Mode.ElementCreated) {
 			BottomButtons = ResourceLoader.Instance.MakeElementBottomButtons(PlaceZone_Bottom.bounds.center);
 		}
-		else if(current_mode != Mode.MenuScreen && current_mode != Mode.Market) {
+		else if(current_mode != Mode.MenuScreen && current_mode != Mode.MarketScreen) {
 			BottomButtons = ResourceLoader.Instance.MakeMainBottomButtons(PlaceZone_Bottom.bounds.center);
 		}
 		else if(current_mode == Mode.MenuScreen) {
@@ -982,7 +982,7 @@ public class ButtonController : MonoBehaviour{
 		if(current_mode == Mode.HelpScreen) {
 			CloseHelp();
 		}
-		if(current_mode == Mode.Market) {
+		if(current_mode == Mode.MarketScreen) {
 			CloseMarket();
 		}
 	}
@@ -994,7 +994,7 @@ public class ButtonController : MonoBehaviour{
 		else {
 		// Uses the y bound of the away zone as the x start, so history rows come in from the side.
 		Vector3 pos = new Vector3(PlaceZone_Away.bounds.max.y, 0f, 0f);
-		Button[] b_f = ResourceLoader.Instance.GetHistory(pos);
+		List<Button> b_f = ResourceLoader.Instance.GetHistory(pos);
 		foreach(Button b in b_f) {
 			History.Add(b);
 		}
@@ -1098,7 +1098,7 @@ public class ButtonController : MonoBehaviour{
 
 	public void ShowMarket()
 	{
-		if(current_mode != Mode.Market) {
+		if(current_mode != Mode.MarketScreen) {
 			Clear();
 			ResourceLoader.Instance.StartMarket();
 		}

@@ -96,7 +96,7 @@ public class GameController : MonoBehaviour {
 			if (System.DateTime.Compare(prev_videoad_time.AddMinutes(videoad_timeout), System.DateTime.Now) <= 0){
 				videoad_cooldown = false;
 			
-				if (ButtonController.Instance.current_mode == Mode.MainScreen)
+				if (ButtonController.Instance.current_mode == Mode.MarketScreen)
 				{
 					foreach (GameObject gobj in GameObject.FindGameObjectsWithTag("MarketButton"))
 					{

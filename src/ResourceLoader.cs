@@ -1077,6 +1077,7 @@ public class ResourceLoader : MonoBehaviour
 						
 						ret [0] = Elements [elm].gr_id;
 						ret [1] = Elements [combination.el_id].gr_id;
+						els = new int[] {elm, combination.el_id};
 						
 						if (Statistics.Instance.unl_mana <= 0) 
 							Statistics.Instance.Mana -=1;
