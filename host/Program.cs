@@ -20,7 +20,8 @@ public static class Player {
 	}
 
 	public static void Run(float seconds) {
-		for (int i = 0; i < Mathf.Round(seconds / Time.deltaTime) && !Engine.quit; i++) {
+		float frames = Mathf.Round(seconds / Time.deltaTime);
+		for (int i = 0; i < frames && !Engine.quit; i++) {
 			Engine.Frame();
 		}
 	}

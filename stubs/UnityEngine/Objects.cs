@@ -35,12 +35,7 @@ namespace UnityEngine {
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Component {
-			List<T> found = new List<T>();
-			foreach (GameObject g in Engine.Live())
-				if (g.activeInHierarchy)
-					foreach (Component c in g.components)
-						if (c is T && !c.destroyed) found.Add((T)c);
-			return found.ToArray();
+			return Engine.Components<T>().ToArray();
 		}
 	}
 
@@ -152,14 +147,14 @@ namespace UnityEngine {
 		}
 
 		public static GameObject Find(string name) {
-			foreach (GameObject g in Engine.Live())
+			foreach (GameObject g in Engine.Objects())
 				if (g.name == name && g.activeInHierarchy) return g;
 			return null;
 		}
 
 		public static GameObject[] FindGameObjectsWithTag(string tag) {
 			List<GameObject> found = new List<GameObject>();
-			foreach (GameObject g in Engine.Live())
+			foreach (GameObject g in Engine.Objects())
 				if (g.tag == tag && g.activeInHierarchy) found.Add(g);
 			return found.ToArray();
 		}
