@@ -145,6 +145,7 @@ public static class Scenes {
 	static GameObject Balloon(string name, string text) {
 		TextMesh t = Text(name, text, 0f, 0f, null);
 		t.gameObject.AddComponent<SpriteRenderer>();
+		t.gameObject.AddComponent<IDK.Bouncing>();
 		return Engine.Prefab(null, t.gameObject);
 	}
 

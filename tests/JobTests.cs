@@ -287,6 +287,9 @@ public class JobTests {
 		Play.Tap(Play.One("GroupButton", 13));
 		Play.Tap(Play.One("GroupButton", 13));
 		Assert.Contains("Нажмите на элемент", Player.Screen());
+		foreach (Button title in Play.Buttons("GroupTitle", 13)) {
+			Assert.DoesNotContain(title.GetComponentsInChildren<TextMesh>(), t => t.text == "Нажмите на группу");
+		}
 	}
 
 	[Fact]
