@@ -159,6 +159,11 @@ public static class Scenes {
 		loader.start_mana = 3;
 		loader.episode_button_shift = new Vector2(0f, 6f);
 		loader.market_button_shift = new Vector2(0f, 6f);
+		OnePF.OpenIAB.ListPrice(DoodleOpenIABManager.HINT3, "59 руб.");
+		OnePF.OpenIAB.ListPrice(DoodleOpenIABManager.HINT7, "119 руб.");
+		OnePF.OpenIAB.ListPrice(DoodleOpenIABManager.HINT20, "299 руб.");
+		OnePF.OpenIAB.ListPrice(DoodleOpenIABManager.UNLMANA, "379 руб.");
+		OnePF.OpenIAB.ListPrice(DoodleOpenIABManager.DISABLEADS, "99 руб.");
 		Obj("OpenIAB", 0f, 0f, null).AddComponent<DoodleOpenIABManager>();
 	}
 

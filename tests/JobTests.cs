@@ -224,7 +224,7 @@ public class JobTests {
 		Play.Start();
 		Play.Menu("START");
 		Play.Tap(Play.One("MarketButton", 77));
-		Assert.Contains("20 подсказок", Player.Screen());
+		Assert.Contains("\"20 подсказок | 299 руб.\"", Player.Screen());
 		Play.Tap(Play.One("MarketButton", 1));
 		Assert.Equal(4, Statistics.Instance.Mana);
 		Assert.True(GameController.Instance.videoad_cooldown);

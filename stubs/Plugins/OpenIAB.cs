@@ -1,6 +1,7 @@
-// Stand-in for the OpenIAB billing plug-in (OnePF). Nothing is ever paid: a purchase fails
-// unless a test's own call has marked that SKU paid, and prices come only from a list that a
-// test fills.
+// Stand-in for the OpenIAB billing plug-in (OnePF). The store's listing gives each SKU's price,
+// as the store's own product list would; the host fills it at start, and a query for a SKU not
+// listed fails. Nothing is ever paid: a purchase fails unless a test's own call has marked that
+// SKU paid.
 using System;
 using System.Collections.Generic;
 
@@ -64,11 +65,13 @@ namespace OnePF {
 		static readonly HashSet<string> paid = new HashSet<string>();
 		static readonly Dictionary<string, string> skuMap = new Dictionary<string, string>();
 
-		// For tests only: no start, setting or host command calls these.
-		public static void SetPriceForTest(string sku, string price) { prices[sku] = price; }
+		// The store's listing: the price shown for a SKU.
+		public static void ListPrice(string sku, string price) { prices[sku] = price; }
+
+		// For tests only: no start, setting or host command calls this.
 		public static void MarkPaidForTest(string sku) { paid.Add(sku); }
 
-		internal static void ClearTestState() {
+		internal static void ClearStore() {
 			prices.Clear();
 			paid.Clear();
 		}
