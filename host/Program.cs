@@ -80,7 +80,8 @@ public static class Player {
 
 	/// <summary>
 	/// Each active object with a Button or MenuButton, or with an enabled non-empty TextMesh of its
-	/// own: name, tag, id, shown text and position.
+	/// own: name, tag, id, shown text and position; then each GUI box drawn in the last frame whose
+	/// text is not empty.
 	/// </summary>
 	public static string Screen() {
 		StringBuilder s = new StringBuilder();
@@ -97,6 +98,9 @@ public static class Player {
 			}
 			s.AppendFormat("  {0} [{1}]{2} \"{3}\" {4}{5}\n", g.name, g.tag, null == id ? string.Empty : " id=" + id,
 				string.Join(" | ", texts), g.transform.position, g.transform.localScale.x == 0f ? " hidden" : string.Empty);
+		}
+		foreach (string box in Engine.boxes) {
+			if (!string.IsNullOrEmpty(box)) s.AppendFormat("  box \"{0}\"\n", box.Replace("\n", "\\n"));
 		}
 		return s.ToString();
 	}

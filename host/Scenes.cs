@@ -151,6 +151,7 @@ public static class Scenes {
 
 	static void Loader() {
 		ResourceLoader loader = Obj("ResourceLoader", 0f, 0f, null).AddComponent<ResourceLoader>();
+		loader.gameObject.AddComponent<TestTest>();
 		loader.TextElements = Resources.Load<TextAsset>("Text/Elements");
 		loader.TextGroups = Resources.Load<TextAsset>("Text/Groups");
 		loader.TextEpisodes = Resources.Load<TextAsset>("Text/Episodes");

@@ -347,9 +347,9 @@ public class JobTests {
 	[Fact]
 	public void TestTestRecordsPauseAndResume() {
 		Play.Start();
-		TestTest test = new GameObject("TestTest").AddComponent<TestTest>();
 		Play.Do("pause");
 		Play.Do("resume");
-		Assert.Equal("#FUCK#UNPAUSE", test.label);
+		Play.Menu("START");
+		Assert.Contains("  box \"#FUCK#UNPAUSE\"\n", Player.Screen());
 	}
 }

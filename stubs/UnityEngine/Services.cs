@@ -163,9 +163,9 @@ namespace UnityEngine {
 	[AttributeUsage(AttributeTargets.Field)]
 	public class HideInInspector : Attribute {}
 
-	// Nothing is drawn.
+	// Nothing is drawn: a box's text is kept in Engine.boxes.
 	public static class GUI {
-		public static void Box(Rect position, string text) {}
+		public static void Box(Rect position, string text) { Engine.boxes.Add(text); }
 	}
 
 	public static class Screen {
