@@ -80,8 +80,8 @@ public static class Player {
 
 	/// <summary>
 	/// Each active object with a Button or MenuButton, or with an enabled non-empty TextMesh of its
-	/// own: name, tag, id, shown text and position; then each GUI box drawn in the last frame whose
-	/// text is not empty.
+	/// own: name, tag, id, shown text and position, and a menu button's shown child sprites; then
+	/// each GUI box drawn in the last frame whose text is not empty.
 	/// </summary>
 	public static string Screen() {
 		StringBuilder s = new StringBuilder();
@@ -96,8 +96,14 @@ public static class Player {
 			foreach (TextMesh t in g.GetComponentsInChildren<TextMesh>()) {
 				if (Shown(t)) texts.Add(t.text.Replace("\n", "\\n"));
 			}
-			s.AppendFormat("  {0} [{1}]{2} \"{3}\" {4}{5}\n", g.name, g.tag, null == id ? string.Empty : " id=" + id,
-				string.Join(" | ", texts), g.transform.position, g.transform.localScale.x == 0f ? " hidden" : string.Empty);
+			string icons = string.Empty;
+			if (null != menu) {
+				foreach (SpriteRenderer r in g.GetComponentsInChildren<SpriteRenderer>()) {
+					if (r.enabled && r.gameObject != g) icons += " icon=" + r.name;
+				}
+			}
+			s.AppendFormat("  {0} [{1}]{2} \"{3}\" {4}{5}{6}\n", g.name, g.tag, null == id ? string.Empty : " id=" + id,
+				string.Join(" | ", texts), g.transform.position, g.transform.localScale.x == 0f ? " hidden" : string.Empty, icons);
 		}
 		foreach (string box in Engine.boxes) {
 			if (!string.IsNullOrEmpty(box)) s.AppendFormat("  box \"{0}\"\n", box.Replace("\n", "\\n"));

@@ -216,8 +216,9 @@ public static class Scenes {
 		MenuButton("START", "СТАРТ", 1f);
 		MenuButton sound = MenuButton("SOUND", "ЗВУК", -.5f);
 		sound.gameObject.AddComponent<ChangeSprite>();
-		Sprite("sound_off", 1f, 0f, sound.transform, true);
+		// ChangeSprite hides child sprite number SOUND: the first is shown while sound is on.
 		Sprite("sound_on", 1f, 0f, sound.transform, true);
+		Sprite("sound_off", 1f, 0f, sound.transform, true);
 		MenuButton("CLOSE", "ВЫХОД", -2f);
 	}
 

@@ -27,8 +27,10 @@ public class JobTests {
 	[Fact]
 	public void SoundOnPlaysClicksAndOffMutes() {
 		Play.Start();
+		Assert.Contains("id=SOUND \"ЗВУК\" (0, -0.5, 0) icon=sound_off\n", Player.Screen());
 		Play.Menu("SOUND");
 		Assert.Equal(1, PlayerPrefs.GetInt("SOUND"));
+		Assert.Contains("id=SOUND \"ЗВУК\" (0, -0.5, 0) icon=sound_on\n", Player.Screen());
 		Assert.False(UnityEngine.Object.FindObjectOfType<AudioSource>().mute);
 		Play.Episode(1);
 		Assert.Equal(2, Play.Count("sound: control_click"));
@@ -37,6 +39,7 @@ public class JobTests {
 		Play.Menu("SOUND");
 		Play.Menu("SOUND");
 		Assert.Equal(0, PlayerPrefs.GetInt("SOUND"));
+		Assert.Contains("icon=sound_off\n", Player.Screen());
 		Assert.True(UnityEngine.Object.FindObjectOfType<AudioSource>().mute);
 		Play.Episode(1);
 		Assert.Equal(1, Play.Count("sound:"));
