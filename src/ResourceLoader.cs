@@ -1171,16 +1171,16 @@ public class ResourceLoader : MonoBehaviour
 	
 	public void NewElement (int id)
 	{
+		//check if this is a new group
+		if (!GroupsIdRevealed.Contains (Elements [id].gr_id)) {
+			GroupsIdRevealed.Add (Elements [id].gr_id);
+		}
+		
 		//Check if this is a real new element
 		if (!ElementsIdRevealed.Contains (id)) {
 			// Score is updated only when the element is actually new.
 			ElementsIdRevealed.Add (id);
 			Statistics.Instance.ScoreUpdate ();
-		}
-		
-		//check if this is a new group
-		if (!GroupsIdRevealed.Contains (Elements [id].gr_id)) {
-			GroupsIdRevealed.Add (Elements [id].gr_id);
 		}
 	}
 	

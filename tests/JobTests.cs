@@ -118,9 +118,9 @@ public class JobTests {
 		Assert.Equal("130 131 50 ", PlayerPrefs.GetString("ELEMENTSQuest_main"));
 		Assert.Equal(25f, PlayerPrefs.GetFloat("PROGRESSQuest_main"));
 		Assert.Equal(Statistics.Instance.Score, PlayerPrefs.GetInt("SCOREQuest_main"));
-		Assert.True(Statistics.Instance.Score > 0);
 		Play.Do("tap", 0, 3);
 		Assert.Equal("Элементы: 3/6", Play.Text("text_ElementsRevealed"));
+		Assert.Equal("Очки: 340", Play.Text("text_Score"));
 	}
 
 	[Fact]
@@ -344,6 +344,7 @@ public class JobTests {
 		Assert.Contains("Главный побег | 25 %", Player.Screen());
 		Play.Tap(Play.One("EpisodeButton", 1));
 		Assert.Equal("Элементы: 3/6", Play.Text("text_ElementsRevealed"));
+		Assert.Equal("Очки: 340", Play.Text("text_Score"));
 		Assert.Equal(2, Statistics.Instance.Mana);
 	}
 
