@@ -244,6 +244,7 @@ public static class Scenes {
 		Text("text_ElementsRevealed", string.Empty, .6f, 4.6f, null);
 		Text("text_Score", string.Empty, 0f, 4f, null);
 		Text("text_DescText", string.Empty, 0f, -2f, null);
+		Text("text_Mana", string.Empty, -.6f, -3.8f, null);
 		Button market = MakeButton("MarketButton", "MarketButton", .8f, .8f);
 		market.transform.position = new Vector3(2.4f, 4.6f, 0f);
 		market.id = 77;

@@ -33,9 +33,11 @@ public class AudioController : MonoBehaviour
 		{
 			if (null == mInstance) 
 			{
-				// Created on first access when no instance has run Awake yet; this new object gets
-				// no AudioSource here.
-				mInstance = new GameObject ("_AudioController").AddComponent<AudioController>();
+				// Created on first access when no instance has run Awake yet; the AudioSource is
+				// added first, as Awake reads it.
+				GameObject audio_object = new GameObject ("_AudioController");
+				audio_object.AddComponent<AudioSource>();
+				mInstance = audio_object.AddComponent<AudioController>();
 			}
 			
 			return mInstance;

@@ -231,13 +231,14 @@ public class Button : MonoBehaviour {
 				Text.renderer.enabled = transform.CompareTag("GroupButton")?true:false;
 			}
 			else Text.renderer.enabled = false;
-			// This block overrides the result set just above for every button that has a Text.
+			// This block shows these labels in every mode; a group button keeps the result set just
+			// above.
 			if( transform.CompareTag("ElementButton") || transform.CompareTag("EpisodeButton")|| (transform.CompareTag("MarketButton") && id!=77) || transform.CompareTag("HistoryButton") || (transform.CompareTag("BottomButton") && id==1 && Statistics.Instance.unl_mana<=0) ) //unmask text for components anyway. for hint - only when there are hints available
 			{
 				//priorities for text components
 				Text.renderer.enabled = true;
 			}
-			else Text.renderer.enabled = false;
+			else if(!transform.CompareTag("GroupButton")) Text.renderer.enabled = false;
 		}
 		if( transform.CompareTag("BottomButton") && id==1 )
 		{
@@ -335,8 +336,7 @@ public class Button : MonoBehaviour {
 	
 	public void Back(){//Возвращает исходный размер
 		StopCoroutine("Resize");
-		// Passes a ratio, not a size: at scale 2 with an original of 1 the target becomes 0.5.
-		StartCoroutine("Resize",OriginalScale.x/transform.localScale.x);
+		StartCoroutine("Resize",OriginalScale.x);
 	}
 
 	/// <summary>
@@ -520,6 +520,7 @@ public class Button : MonoBehaviour {
 
 	public void StopAnim()
 	{
+		SelectAnimation = false;
 		StopAllCoroutines();
 		transform.rotation = Quaternion.Euler(0,0,0);
 	}

@@ -98,6 +98,7 @@ public class ButtonController : MonoBehaviour{
 		}
 		else {
 			Tip();
+			if(null == TitleButtons[0] || null == TitleButtons[1]) return;
 			foreach(Button b in TitleButtons[0].GetComponentsInChildren<Button>()) {
 				if(b.id == cheat_els[0]) {
 					GameController.Instance.ButtonPress(b);
@@ -115,9 +116,8 @@ public class ButtonController : MonoBehaviour{
 
 	void Update () {
 		TouchButtons();
-	// GetKey is true on every frame the key is held, so Cheat runs once per frame for as long as C
-	// stays down.
-	if(Input.GetKey(KeyCode.C)) {
+	// GetKeyDown is true only on the frame the key goes down, so Cheat runs once per press.
+	if(Input.GetKeyDown(KeyCode.C)) {
 		Cheat();
 	}
 		// Layout is rebuilt only when the mode changes or the group count changes; other list
@@ -265,12 +265,11 @@ public class ButtonController : MonoBehaviour{
 					touched_button = null;
 				}
 			}
-			// Market is in both this block and the one above, so in the store a hit bottom button
-			// gets OnTouchBegin twice on Began.
+			// The store is handled by the block above, so a hit bottom button there gets
+			// OnTouchBegin once.
 			if(
 				current_mode == Mode.ElementCreated ||
-				current_mode == Mode.HelpScreen ||
-				current_mode == Mode.MarketScreen) {
+				current_mode == Mode.HelpScreen) {
 				if(touch.phase.Equals(TouchPhase.Began))
 				{
 					if(hit) {
@@ -1018,11 +1017,11 @@ public class ButtonController : MonoBehaviour{
 		// Called for each title in turn; with both open, the side is decided by the title's x
 		// sign, and a title exactly at x = 0 changes nothing.
 		if(current_mode == Mode.OpenedLeftGroup) {
-			ElButtonsR.Clear();
+			ElButtonsL.Clear();
 			current_mode = Mode.GroupSelectScreen;
 		}
 		if(current_mode == Mode.OpenedRightGroup) {
-			ElButtonsL.Clear();
+			ElButtonsR.Clear();
 			current_mode = Mode.GroupSelectScreen;
 		}
 		if(current_mode == Mode.OpenedAllGroups) {
@@ -1046,7 +1045,7 @@ public class ButtonController : MonoBehaviour{
 	public void Tip()
 	{
 		// With no hint currency the store opens instead of a hint.
-		if(Statistics.Instance.Mana == 0)
+		if(Statistics.Instance.Mana == 0 && Statistics.Instance.unl_mana <= 0)
 		{
 			ShowMarket();
 			return;
@@ -1137,9 +1136,9 @@ public class ButtonController : MonoBehaviour{
 		foreach(Button b in ElCreated) {
 		id++;	
 		content += b.el_name;
-		// Names are joined with " и" and the last one ends with a period.
+		// Names are joined with " и " and the last one ends with a period.
 		if(ElCreated.Count > 1 && id != ElCreated.Count) {
-				content += " и";
+				content += " и ";
 			}
 			else {
 				content += ".";

@@ -480,7 +480,7 @@ public class GameController : MonoBehaviour {
 				
 				Statistics.Instance.AddMana(mana_plus);
 				
-				if (Statistics.Instance.Mana == 0)
+				if (Statistics.Instance.Mana == mana_plus)
 				{
 					AudioController.Instance.PlayNotification();
 				}

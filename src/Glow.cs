@@ -22,6 +22,7 @@ public class Glow : MonoBehaviour {
 	}
 	
 	public void Activate(){
+		StopCoroutine("WaitStop");
 		StartCoroutine("Activator", true);	
 		StartCoroutine("Rotator");
 		StartCoroutine("Shine");

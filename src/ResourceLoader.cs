@@ -126,7 +126,8 @@ public class ResourceLoader : MonoBehaviour
 				key = e.Current.Key;
 			}
 		}
-		Market [key] = val;
+		if (null != val.description)
+			Market [key] = val;
 	}
 	
 	public void ClearCombos ()
@@ -177,7 +178,7 @@ public class ResourceLoader : MonoBehaviour
 		while ((line = reader.ReadLine()) != null) {		
 			string[] words = line.Split ("\t".ToCharArray());
 			
-			if (words [1] != null && words [2] != null) {								
+			if (words.Length > 2 && words [1] != null && words [2] != null) {								
 
 				// Element rows need exactly four columns, and other rows are ignored.
 				if ((e == Entity.Element) && (words.Length == 4)) 
@@ -696,6 +697,8 @@ public class ResourceLoader : MonoBehaviour
 		ElementsCount = 0;
 		GroupsCount = 0;
 		start_elements_count = 0;
+		BottomMain.Clear ();
+		BottomElement.Clear ();
 		
 		while ((line = reader.ReadLine()) != null) 
 		{			

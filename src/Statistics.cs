@@ -30,12 +30,12 @@ public class Statistics : MonoBehaviour {
 	private void Awake()
 	{
 		mInstance = this;
-		// GameObject.Find runs once here, so these labels must exist in the scene before Awake;
-		// Text_Mana is never assigned, so ManaUpdate needs it set first.
+		// GameObject.Find runs once here, so these labels must exist in the scene before Awake.
 		Text_GroupsRevealed = GameObject.Find("text_GroupsRevealed").GetComponent<TextMesh>();
 		Text_ElementsRevealed = GameObject.Find("text_ElementsRevealed").GetComponent<TextMesh>();
 		Text_Score = GameObject.Find("text_Score").GetComponent<TextMesh>();
 		Text_Desc = GameObject.Find("text_DescText").GetComponent<TextMesh>();
+		Text_Mana = GameObject.Find("text_Mana").GetComponent<TextMesh>();
 	}
 	// Use this for initialization
 	void Start () {
@@ -181,12 +181,15 @@ public class Statistics : MonoBehaviour {
 	void BlinkText(TextMesh text) {
 		StartCoroutine("Blink", text);
 	}
+	Dictionary<TextMesh, Color> orig_colors = new Dictionary<TextMesh, Color>();
 	/// <summary>
 	/// Alternates between BlinkColor and the original color each period; an odd BlinkCount leaves
-	/// the text in BlinkColor when the loop ends.
+	/// the text in BlinkColor when the loop ends. The original color is the one a label had before
+	/// its first blink, so a blink started during another does not take BlinkColor for it.
 	/// </summary>
 	IEnumerator Blink(TextMesh text) {
-		Color orig_color = text.color;
+		if(!orig_colors.ContainsKey(text)) orig_colors[text] = text.color;
+		Color orig_color = orig_colors[text];
 		int dir = 1;
 		for(int i=0; i<BlinkCount; i++) {
 			dir*=-1;

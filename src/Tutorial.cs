@@ -106,6 +106,8 @@ public class Tutorial : MonoBehaviour {
 	/// the list.
 	/// </summary>
 	public void DestroyBalloons() {
+		// A step still waiting to place its balloons is stopped too.
+		StopAllCoroutines();
 		foreach(GameObject a in current_balloons) {
 			Destroy(a.gameObject);
 		}

@@ -105,6 +105,12 @@ public class JobTests {
 		Play.Tap(titles[0]);
 		Assert.Equal(Mode.OpenedRightGroup, ButtonController.Instance.current_mode);
 		Assert.Single(Play.Buttons("GroupTitle", 13));
+		Play.Tap(Play.One("GroupTitle", 13));
+		Assert.Empty(ButtonController.Instance.ElButtonsR);
+		Play.Tap(Play.One("GroupButton", 13));
+		Play.Tap(Play.One("GroupTitle", 13));
+		Assert.Equal(Mode.GroupSelectScreen, ButtonController.Instance.current_mode);
+		Assert.Empty(ButtonController.Instance.ElButtonsL);
 	}
 
 	[Fact]
@@ -113,6 +119,7 @@ public class JobTests {
 		Play.Combine(13, 130, 13, 130);
 		Assert.Equal(Mode.ElementCreated, ButtonController.Instance.current_mode);
 		Assert.Single(Play.Buttons("ElementButton", 50));
+		Assert.Contains("[GroupButton] id=5 \"Инструменты\"", Player.Screen());
 		Assert.StartsWith("Ложка, заточенная о другую ложку.", Play.Text("text_DescText"));
 		Assert.Equal("130 130 50;", PlayerPrefs.GetString("HISTORYQuest_main"));
 		Assert.Equal("130 131 50 ", PlayerPrefs.GetString("ELEMENTSQuest_main"));
@@ -175,6 +182,15 @@ public class JobTests {
 		Play.Bottom(1);
 		Assert.Equal(Mode.MarketScreen, ButtonController.Instance.current_mode);
 		Assert.Equal(7, UnityEngine.GameObject.FindGameObjectsWithTag("MarketButton").Length - 1);
+
+		OpenIAB.MarkPaidForTest("unlmana");
+		Play.Tap(Play.One("MarketButton", 77));
+		Play.Tap(Play.One("MarketButton", 77));
+		Play.Tap(Play.One("MarketButton", 6));
+		Play.Bottom(0);
+		Play.Bottom(1);
+		Assert.Equal(0, Statistics.Instance.Mana);
+		Assert.Equal(2, Play.Buttons("GroupTitle", 13).Length);
 	}
 
 	[Fact]
