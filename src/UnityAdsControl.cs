@@ -54,7 +54,7 @@ public class UnityAdsControl : MonoBehaviour {
             print("ReadyVideoAd");
             ShowOptions so = new ShowOptions();
             so.pause = true;
-            so.resultCallback = (ShowResult => { Debug.Log(ShowResult.ToString()); });
+            so.resultCallback = (result => { Debug.Log(result.ToString()); });
             Advertisement.Show(null, so);
             // Reset so Update logs readiness again for the next ad.
             ready = false;
@@ -65,6 +65,4 @@ public class UnityAdsControl : MonoBehaviour {
         return false;
         }
     }
-
-    static System.Action<ShowResult> bi;
 }
