@@ -23,7 +23,7 @@ public class AudioController : MonoBehaviour
 	{
 		mInstance = this;
 		SoundState = PlayerPrefs.GetInt ("SOUND");
-		GetComponent<AudioSource>().mute = SoundState==0?true:false;
+		GetComponent<AudioSource>().mute = SoundState==0;
 	}
 	
 	
@@ -54,7 +54,7 @@ public class AudioController : MonoBehaviour
 	/// </summary>
 	void Update () {
 		SoundState = PlayerPrefs.GetInt ("SOUND");
-		GetComponent<AudioSource>().mute = SoundState==0?true:false;
+		GetComponent<AudioSource>().mute = SoundState==0;
 	}
 	
 	

@@ -228,7 +228,7 @@ public class Button : MonoBehaviour {
 		if(Text!=null){
 			//Работа с надписью на кнопке групп
 			if(ButtonController.Instance.current_mode == Mode.ElementCreated){
-				Text.renderer.enabled = transform.CompareTag("GroupButton")?true:false;
+				Text.renderer.enabled = transform.CompareTag("GroupButton");
 			}
 			else Text.renderer.enabled = false;
 			// This block shows these labels in every mode; a group button keeps the result set just

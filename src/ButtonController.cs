@@ -382,7 +382,7 @@ public class ButtonController : MonoBehaviour{
 								Vector3 position = b.transform.position + new Vector3(0f, HistoryOffset, 0f);
 								// Only episodes whose new centre lies inside PlaceZone_Episodes
 								// keep their collider, so a scrolled-out episode cannot be tapped.
-								b.GetComponent<BoxCollider2D>().enabled = PlaceZone_Episodes.OverlapPoint(new Vector2(position.x, position.y)) ? true : false;
+								b.GetComponent<BoxCollider2D>().enabled = PlaceZone_Episodes.OverlapPoint(new Vector2(position.x, position.y));
 								b.GoTo(position);
 							}
 						}
@@ -543,7 +543,7 @@ public class ButtonController : MonoBehaviour{
 						
 									Vector3 position = b.transform.position + new Vector3(0f, HistoryOffset, 0f);
 								print(b.el_name + PlaceZone_Episodes.OverlapPoint(new Vector2(position.x, position.y)));
-									b.GetComponent<BoxCollider2D>().enabled = PlaceZone_Episodes.OverlapPoint(new Vector2(position.x, position.y)+new Vector2(0f, HistoryOffset)) ? true : false;
+									b.GetComponent<BoxCollider2D>().enabled = PlaceZone_Episodes.OverlapPoint(new Vector2(position.x, position.y)+new Vector2(0f, HistoryOffset));
 									b.GoTo(position);
 								}
 							}
@@ -764,7 +764,7 @@ public class ButtonController : MonoBehaviour{
 				// their collider outside the zone, as in scrolling.
 				space = new Vector3(0f, PlaceZone_Episodes.bounds.size.y/6f)*i;
 				Vector3 pos = new Vector3(PlaceZone_Episodes.bounds.center.x - 1.5f, PlaceZone_Episodes.bounds.max.y)-space;
-				b.GetComponent<BoxCollider2D>().enabled = PlaceZone_Episodes.OverlapPoint(new Vector2(pos.x, pos.y)) ? true : false;
+				b.GetComponent<BoxCollider2D>().enabled = PlaceZone_Episodes.OverlapPoint(new Vector2(pos.x, pos.y));
 				b.GoTo(pos);
 				i++;
 			}
@@ -1058,9 +1058,8 @@ public class ButtonController : MonoBehaviour{
 			Back();
 			Refresh();
 		}
-		int[] result = new int[2];
 		// GetTipGroups also fills cheat_els with the hinted element ids that Cheat later presses.
-		result = ResourceLoader.Instance.GetTipGroups(ref cheat_els);
+		int[] result = ResourceLoader.Instance.GetTipGroups(ref cheat_els);
 		if(null != result) {
 		// Groups open in result order, left first then right, matching GroupOpen's side rules.
 		foreach(int l in result) {

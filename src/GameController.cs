@@ -71,7 +71,7 @@ public class GameController : MonoBehaviour {
 	// Use this for initialization
 	void Start () 
 	{
-		Tutor = FindObjectOfType<Tutorial>().GetComponent<Tutorial>();
+		Tutor = FindObjectOfType<Tutorial>();
 		
 		prev_interstitial_time = Time.time;
 		viad_cd_upd = Time.time;
