@@ -55,10 +55,10 @@ public class ResourceLoader : MonoBehaviour
 		// menu and game scenes.
 		DontDestroyOnLoad (gameObject);
 
-		ImgLoad (TextGroups, Entity.Group);
-		ImgLoad (TextElements, Entity.Element);
-		ImgLoad (TextEpisodes, Entity.Episode);
-		ImgLoad (TextMarket, Entity.MarketItem);
+		TableLoad (TextGroups, Entity.Group);
+		TableLoad (TextElements, Entity.Element);
+		TableLoad (TextEpisodes, Entity.Episode);
+		TableLoad (TextMarket, Entity.MarketItem);
 
 		foreach (int id in MenuBottomId) 
 		{
@@ -169,9 +169,9 @@ public class ResourceLoader : MonoBehaviour
 	/// with a non-numeric id or an empty name are skipped. A duplicate id throws from
 	/// Dictionary.Add.
 	/// </summary>
-	private void ImgLoad (TextAsset elements, Entity e)
+	private void TableLoad (TextAsset table, Entity e)
 	{		
-		StringReader reader = new StringReader (elements.text);
+		StringReader reader = new StringReader (table.text);
 		
 		string line;
 		while ((line = reader.ReadLine()) != null) {		
@@ -219,16 +219,16 @@ public class ResourceLoader : MonoBehaviour
 				
 				if (e == Entity.MarketItem) 
 				{	
-					MarketItem ep = new MarketItem (); 
+					MarketItem item = new MarketItem (); 
 					
-					ep.name = words [1];
-					ep.image = words [2].Trim ();
+					item.name = words [1];
+					item.image = words [2].Trim ();
 					// The market description comes from column 4 and is matched against store SKUs
 					// in PriceAdd.
-					ep.description = words [4];
+					item.description = words [4];
 					
-					if (int.TryParse (words[0], out ep.id) && ep.name.Length > 0)
-						Market.Add (ep.id, ep);	
+					if (int.TryParse (words[0], out item.id) && item.name.Length > 0)
+						Market.Add (item.id, item);	
 				}
 				
 			}
@@ -280,8 +280,8 @@ public class ResourceLoader : MonoBehaviour
 		
 		ButtonController.Instance.current_mode = Mode.MarketScreen;
 		while (e.MoveNext()) {
-			GameObject episode = Instantiate (MarketItemLoad (e.Current.Key), transform.position+(new Vector3 (market_button_shift.x, market_button_shift.y, 0f)), transform.rotation) as GameObject;
-			ButtonController.Instance.EpButtons.Add (episode.GetComponent<Button> ());
+			GameObject market_button = Instantiate (MarketItemLoad (e.Current.Key), transform.position+(new Vector3 (market_button_shift.x, market_button_shift.y, 0f)), transform.rotation) as GameObject;
+			ButtonController.Instance.EpButtons.Add (market_button.GetComponent<Button> ());
 		}
 		ButtonController.Instance.ChangeBottom ();
 	}
