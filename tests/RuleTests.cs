@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules the jobs rest on: the tables the loader reads, the description wrapping, the hints
+/// The rules the game rests on: the tables the loader reads, the description wrapping, the hints
 /// and combining.
 /// </summary>
 public class RuleTests {

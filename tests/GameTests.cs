@@ -4,9 +4,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// One short test a job, through the scenes the host builds and the taps a player makes.
+/// One short test for each thing the game does, through the scenes the host builds and the
+/// taps a player makes.
 /// </summary>
-public class JobTests {
+public class GameTests {
 
 	[Fact]
 	public void StartReadsTablesAndOpensMenu() {
